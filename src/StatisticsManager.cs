@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using GalvaNor.Common;
 internal sealed partial class StatisticsManager
 {
     private static StatisticsManager instance;
@@ -6,6 +8,35 @@ internal sealed partial class StatisticsManager
     public StatisticsManager()
     {
         entries = new Dictionary<string, StatEntry>();
+    }
+    public static StatisticsManager aq()
+    {
+        if (instance == null)
+        {
+            instance = new StatisticsManager();
+        }
+        return instance;
+    }
+    /// <summary>
+    /// Registers the label; a label already registered keeps its entry.
+    /// </summary>
+    public void aq(int adType, string label)
+    {
+        if (!entries.ContainsKey(label))
+        {
+            entries.Add(label, new StatEntry(adType, label));
+        }
+    }
+    /// <summary>
+    /// Adds count under the type's name on the label's entry; an unknown label changes nothing.
+    /// </summary>
+    public void aq(string label, StatType type, int count)
+    {
+        StatEntry entry;
+        if (entries.TryGetValue(label, out entry))
+        {
+            entry.aq(type.ToString(), count);
+        }
     }
     private sealed class StatRecord
     {
@@ -33,6 +64,16 @@ internal sealed partial class StatisticsManager
             times = new Dictionary<string, long>();
             dirty = false;
             lastTime = 0L;
+        }
+        public void aq(string key, int count)
+        {
+            int total;
+            counts.TryGetValue(key, out total);
+            counts[key] = total + count;
+            lastTime = TimeHelp.ConvertDateTimeToInt(DateTime.Now);
+            times[key] = lastTime;
+            dirty = true;
+            MyDebug.Log("statistics " + label + " " + key + "=" + counts[key]);
         }
     }
     /// <summary>
