@@ -22,7 +22,7 @@ internal sealed partial class SignedRequestClient
     private static readonly string PresetA = TamperGuard.bc(1270815103);
     private static readonly string PresetB = TamperGuard.bc(1270815083);
     private static readonly string PresetC = TamperGuard.bc(1270814983);
-    private IEnumerator SendRequest(string path, string method, Dictionary<string, string> parameters, Dictionary<string, string> headers, ResultCallback callback)
+    internal IEnumerator SendRequest(string path, string method, Dictionary<string, string> parameters, Dictionary<string, string> headers, ResultCallback callback)
     {
         // Waits in two-second steps until the platform reports a network connection; with no
         // connection the coroutine never proceeds and the callback never fires.
