@@ -297,13 +297,12 @@ namespace GalvaNor
         /// <returns></returns>
         public int getAdPointId(int adType)
         {
-            // Returns the list index of the first point of this type, not its PointKey; -1 when
-            // none matches.
+            // Returns the PointKey of the first point of this type as an int; -1 when none matches.
             for (int i = 0; i < mAdPoints.Count; i++)
             {
                 if (adType == mAdPoints[i].AdType)
                 {
-                    return i;
+                    return int.Parse(mAdPoints[i].PointKey);
                 }
             }
             return -1;
@@ -325,10 +324,10 @@ namespace GalvaNor
             // A new Random per call is seeded from the clock, so calls made very close together
             // can get the same draw.
             System.Random random = new System.Random();
-            // Random.Next(0, 100) yields 0..99 and the test is inclusive, so Chance 0 still passes
-            // about one time in 100 and Chance 99 or more always passes. Example: Chance 30 passes
-            // on draws 0..30, 31 of 100.
-            return point.Chance >= random.Next(0, 100);
+            // Random.Next(0, 100) yields 0..99 and the test is strict, so Chance is a percentage:
+            // Chance 0 never passes and Chance 100 always does. Example: Chance 30 passes on draws
+            // 0..29, 30 of 100.
+            return point.Chance > random.Next(0, 100);
         }
 
         public void showAd(int adPoint, Action<int> callback)
@@ -355,11 +354,13 @@ namespace GalvaNor
                 // Load count is recorded before the platform call, whether or not the ad later
                 // shows.
                 StatisticsManager.aq().aq(point.Label, StatisticsManager.StatType.load_count, 1);
-                // The platform result is passed straight to the caller; callback is not
-                // null-checked here, unlike the not-found path.
+                // The platform result is passed straight to the caller.
                 PlatformManager.Instance.showAd(adPoint, (int activityId, int viewResult, string message) =>
                 {
-                    callback(viewResult);
+                    if(callback!=null)
+                    {
+                        callback(viewResult);
+                    }
                 });
             }
         }
