@@ -1,5 +1,5 @@
 // Stand-in for the device's native side (its ad SDK and its network state), which this machine
-// lacks. No real ads are shown: each call answers at once as the issue for PlatformManager describes.
+// lacks. No real ads are shown: each call answers at once.
 using System;
 using GalvaNor.Common.Interface;
 

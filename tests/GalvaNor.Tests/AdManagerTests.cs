@@ -107,8 +107,7 @@ public class AdManagerTests
             output.GetStringBuilder().Clear();
             AdManager.Instance.showAd(998, result => { });
 
-            Assert.True(shown.IndexOf("stat_label load_count=1") < shown.IndexOf("stat_label load_count=2"));
-            Assert.Contains("stat_label load_count=1", shown);
+            Assert.Matches("stat_label load_count=1[\\s\\S]*stat_label load_count=2", shown);
             Assert.DoesNotContain("load_count", output.ToString());
         }
         finally
