@@ -138,9 +138,9 @@ namespace GalvaNor
 
             if(deployData!=null)
             {
-                // The indexer throws KeyNotFoundException when the key is absent; only a present
-                // non-bool value reaches the error log.
-                object loaded=deployData[DeployData.INTERFERE];
+                // An absent key leaves loaded null, so it reaches the error log like a non-bool value.
+                object loaded;
+                deployData.TryGetValue(DeployData.INTERFERE, out loaded);
                 if(loaded!=null && loaded is bool)
                 {
                     // While locked, the scene, dialog, video, readiness and chance calls all
@@ -220,8 +220,7 @@ namespace GalvaNor
                             {
                                 int pointId=(int)(long)d["ad_sdk_type"];
                                 int flag=(int)(long)d["default_check_rate"];
-                                // Only the first point whose AdType matches gets the per-type
-                                // rate; later points of the same type keep the default rate.
+                                // Every point whose AdType matches gets the per-type rate.
                                 for(int i=0;i<mAdPoints.Count;i++)
                                 {
                                     AdPointInfo p=mAdPoints[i];
@@ -230,7 +229,6 @@ namespace GalvaNor
                                         p.Chance = flag;
                                         // The logged pointId is the list index, not the PointKey.
                                         MyDebug.Log("广告检查概率="+flag+"|pointId="+i);
-                                        break;
                                     }
                                 }
                             }

@@ -42,6 +42,8 @@ public class AdManagerTests
             Assert.True(AdManager.Instance.testAdChance(11));
             Assert.False(AdManager.Instance.testAdChance(12));
         }
+        AdManager.Instance.init(new Dictionary<string, object>(), Points("13", 7L, "init_c"), null);
+        Assert.Equal(13, AdManager.Instance.getAdPointId(7));
     }
 
     [Fact]
