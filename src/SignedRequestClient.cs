@@ -47,7 +47,10 @@ internal sealed partial class SignedRequestClient
         parameters.Add(TamperGuard.bc(1270814734), appKey);
         parameters.Add(TamperGuard.bc(1270814771), (GalvaNor.Common.TimeHelp.ConvertDateTimeToInt(System.DateTime.Now) / 1000L).ToString());
         byte[] nonceBytes = new byte[4];
-        new RNGCryptoServiceProvider().GetBytes(nonceBytes);
+        using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+        {
+            rng.GetBytes(nonceBytes);
+        }
         // The nonce always falls in 100000..899999999: four random bytes read as an unsigned
         // value, reduced modulo 899900000, then offset by 100000, so it always fits in an int.
         int nonce = 100000 + (int)(BitConverter.ToUInt32(nonceBytes, 0) % 899900000u);
