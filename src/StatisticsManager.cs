@@ -9,18 +9,21 @@ internal sealed partial class StatisticsManager
     {
         entries = new Dictionary<string, StatEntry>();
     }
-    public static StatisticsManager aq()
+    public static StatisticsManager Instance
     {
-        if (instance == null)
+        get
         {
-            instance = new StatisticsManager();
+            if (instance == null)
+            {
+                instance = new StatisticsManager();
+            }
+            return instance;
         }
-        return instance;
     }
     /// <summary>
     /// Registers the label; a label already registered keeps its entry.
     /// </summary>
-    public void aq(int adType, string label)
+    public void register(int adType, string label)
     {
         if (!entries.ContainsKey(label))
         {
@@ -30,12 +33,12 @@ internal sealed partial class StatisticsManager
     /// <summary>
     /// Adds count under the type's name on the label's entry; an unknown label changes nothing.
     /// </summary>
-    public void aq(string label, StatType type, int count)
+    public void addCount(string label, StatType type, int count)
     {
         StatEntry entry;
         if (entries.TryGetValue(label, out entry))
         {
-            entry.aq(type.ToString(), count);
+            entry.addCount(type.ToString(), count);
         }
     }
     private sealed class StatRecord
@@ -65,7 +68,7 @@ internal sealed partial class StatisticsManager
             dirty = false;
             lastTime = 0L;
         }
-        public void aq(string key, int count)
+        public void addCount(string key, int count)
         {
             int total;
             counts.TryGetValue(key, out total);

@@ -184,7 +184,7 @@ namespace GalvaNor
                                 // Points are appended, not replaced, so calling init again keeps
                                 // the earlier points and adds duplicates.
                                 mAdPoints.Add(point);
-                                StatisticsManager.aq().aq(point.AdType, point.Label);
+                                StatisticsManager.Instance.register(point.AdType, point.Label);
                                 MyDebug.Log("初始化广告 adPoint.pos_id="+point.PointKey+" | adPoint.ad_sdk_type="+point.AdType+" | adPoint.pos_id="+point.Label+" | ");
                             }
                             catch(Exception e)
@@ -351,7 +351,7 @@ namespace GalvaNor
                 MyDebug.Log("广告展示pointId="+adPoint);
                 // Load count is recorded before the platform call, whether or not the ad later
                 // shows.
-                StatisticsManager.aq().aq(point.Label, StatisticsManager.StatType.load_count, 1);
+                StatisticsManager.Instance.addCount(point.Label, StatisticsManager.StatType.load_count, 1);
                 // The platform result is passed straight to the caller.
                 PlatformManager.Instance.showAd(adPoint, (int activityId, int viewResult, string message) =>
                 {
