@@ -7,21 +7,21 @@ internal sealed partial class SignedRequestClient
     /// <summary>
     /// The query in the given key order, keys and values percent-encoded.
     /// </summary>
-    private static string bj(Dictionary<string, string> parameters, List<string> keys)
+    private static string buildQuery(Dictionary<string, string> parameters, List<string> keys)
     {
-        return string.Join("&", keys.Select(key => bj(key) + "=" + bj(parameters[key])));
+        return string.Join("&", keys.Select(key => percentEncode(key) + "=" + percentEncode(parameters[key])));
     }
     /// <summary>
     /// RFC 3986 percent-encoding.
     /// </summary>
-    private static string bj(string text)
+    private static string percentEncode(string text)
     {
         return Uri.EscapeDataString(text);
     }
     /// <summary>
     /// Parses the JSON reply; a reply that is not JSON gives Code -1 with the parser's message.
     /// </summary>
-    private static RequestResult gk(string text)
+    private static RequestResult parseResult(string text)
     {
         try
         {

@@ -59,15 +59,15 @@ internal sealed partial class SignedRequestClient
         // same sorted query is then sent, so signature and payload match.
         List<string> keys = parameters.Keys.ToList();
         keys.Sort();
-        string query = bj(parameters, keys);
-        string baseString = method+TamperGuard.bc(1270815199)+bj(TamperGuard.bc(1270815175))+TamperGuard.bc(1270815199)+bj(query);
+        string query = buildQuery(parameters, keys);
+        string baseString = method+TamperGuard.bc(1270815199)+percentEncode(TamperGuard.bc(1270815175))+TamperGuard.bc(1270815199)+percentEncode(query);
         // The HMAC-SHA1 key is the app secret with a separator appended, and the result is encoded
         // before it is added to the query.
-        string signature = SpareHelperB.ar(GalvaNor.PlatformManager.Crypto.hmacSHA1(baseString, appSecret+TamperGuard.bc(1270815199)));
+        string signature = Convert.ToBase64String(GalvaNor.PlatformManager.Crypto.hmacSHA1(baseString, appSecret+TamperGuard.bc(1270815199)));
         GalvaNor.Common.MyDebug.Log(TamperGuard.bc(1270815183)+baseString);
         string url = baseUrl+path;
         byte[] body = null;
-        query = query+TamperGuard.bc(1270815206)+bj(signature);
+        query = query+TamperGuard.bc(1270815206)+percentEncode(signature);
         if (method.Equals(TamperGuard.bc(1270817702)))
         {
             url = url+TamperGuard.bc(1270815120)+query;
@@ -92,7 +92,7 @@ internal sealed partial class SignedRequestClient
         else
         {
             GalvaNor.Common.MyDebug.Log(TamperGuard.bc(1270815141)+path+TamperGuard.bc(1270815052)+www.text);
-            callback(gk(www.text));
+            callback(parseResult(www.text));
         }
     }
     public sealed class RequestResult
