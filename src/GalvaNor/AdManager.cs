@@ -119,10 +119,10 @@ namespace GalvaNor
         /// </summary>
         private AdPointInfo getLocalAdPoint(int pointId)
         {
-            string up = pointId.ToString();
+            string key = pointId.ToString();
             foreach (AdPointInfo p in mAdPoints)
             {
-                if (p.PointKey == up)
+                if (p.PointKey == key)
                 {
                     return p;
                 }
@@ -210,25 +210,25 @@ namespace GalvaNor
                         p.Chance = defaultCheckRate;
                     }
 
-                    List<object> points=policyData["rate_list"] as List<object>;
-                    if (points != null)
+                    List<object> rates=policyData["rate_list"] as List<object>;
+                    if (rates != null)
                     {
-                        foreach (object val in points)
+                        foreach (object val in rates)
                         {
                             Dictionary<string, object> d = val as Dictionary<string,object>;
                             if (d != null)
                             {
-                                int pointId=(int)(long)d["ad_sdk_type"];
-                                int flag=(int)(long)d["default_check_rate"];
+                                int adType=(int)(long)d["ad_sdk_type"];
+                                int checkRate=(int)(long)d["default_check_rate"];
                                 // Every point whose AdType matches gets the per-type rate.
                                 for(int i=0;i<mAdPoints.Count;i++)
                                 {
                                     AdPointInfo p=mAdPoints[i];
-                                    if (p.AdType == pointId)
+                                    if (p.AdType == adType)
                                     {
-                                        p.Chance = flag;
+                                        p.Chance = checkRate;
                                         // The logged pointId is the list index, not the PointKey.
-                                        MyDebug.Log("广告检查概率="+flag+"|pointId="+i);
+                                        MyDebug.Log("广告检查概率="+checkRate+"|pointId="+i);
                                     }
                                 }
                             }
@@ -342,8 +342,7 @@ namespace GalvaNor
                 MyDebug.LogError("广告展示无法找到拉取数据pointId="+adPoint+"，展示无效");
                 if(callback!=null)
                 {
-                    // Reports 0, which is AdResult.Fail, when the point id is unknown.
-                    callback(0);
+                    callback((int)AdResult.Fail);
                 }
             }
             else
