@@ -1,6 +1,7 @@
 // Stand-in for the device's native side (its ad SDK and its network state), which this machine
 // lacks. No real ads are shown: each call answers at once.
 using System;
+using GalvaNor;
 using GalvaNor.Common.Interface;
 
 public static class NativePlatform
@@ -25,7 +26,7 @@ public static class NativePlatform
         {
             return false;
         }
-        callback(0, 1, name);
+        callback(0, (int)AdManager.AdResult.Show, name);
         return true;
     }
 
@@ -45,7 +46,7 @@ public static class NativePlatform
         {
             return false;
         }
-        callback(0, 3, string.Empty);
+        callback(0, (int)AdManager.AdResult.Reward, string.Empty);
         return true;
     }
 
@@ -63,11 +64,11 @@ public static class NativePlatform
     {
         if (tutorial)
         {
-            callback(adPoint, 0, string.Empty);
+            callback(adPoint, (int)AdManager.AdResult.Fail, string.Empty);
             return;
         }
         Console.WriteLine("ad " + adPoint + " shown");
-        callback(adPoint, 1, string.Empty);
+        callback(adPoint, (int)AdManager.AdResult.Show, string.Empty);
     }
 
     public static void hideAd(int adPoint)
